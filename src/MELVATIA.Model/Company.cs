@@ -1,0 +1,7 @@
+namespace MELVATIA.Model
+{
+    public class Company
+    {
+        public int Id { get; set; }
+    }
+}

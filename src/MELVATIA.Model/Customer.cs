@@ -1,0 +1,7 @@
+namespace MELVATIA.Model
+{
+    public class Customer
+    {
+        public int CompanyId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace MELVATIA.Model.Enums
+{
+    public enum CodeTypeEnum
+    {
+        Cost,
+        Labor
+    }
+}

@@ -1,0 +1,7 @@
+namespace MELVATIA.Model
+{
+    public class MELVATIAFile
+    {
+        public int CompanyId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MELVATIA.Model
+{
+    public class Role
+    {
+        public int RoleId { get; set; }
+
+        public int Level { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MELVATIA.Model
+{
+    public class RoleConfigurationLookup
+    {
+        public int CompanyId { get; set; }
+    }
+}
