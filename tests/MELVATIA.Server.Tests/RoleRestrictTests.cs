@@ -145,9 +145,10 @@ namespace MELVATIA.Server.Tests
             var onMember = make(member, new AuditFields());
             var foreign = make(otherCompany, new AuditFields { CreatedById = Me });
             var records = new[] { onCreated, onFormer, mine, onMember, foreign, make(member, Deleted), make(member, Inactivated) }.AsQueryable();
+            var assignedView = Service(new UserPolicies { ProjectsAssignedView = true });
 
-            Assert.Equal(new[] { mine, onMember }, restrict(Service(new UserPolicies { ProjectsAssignedView = true }), records, true));
-            Assert.Empty(restrict(Service(new UserPolicies { ProjectsAssignedView = true }), records, false));
+            Assert.Equal(new[] { mine, onMember }, restrict(assignedView, records, true));
+            Assert.Empty(restrict(assignedView, records, false));
             Assert.Equal(new[] { onCreated, onFormer, mine, onMember }, restrict(Service(new UserPolicies { ProjectsAllAddEditDelete = true }), records, false));
             Assert.Equal(new[] { onCreated, onFormer, mine, onMember, foreign }, restrict(unrestricted, records, false));
         }
