@@ -217,7 +217,7 @@ namespace MELVATIA.Server.Tests
             Assert.Empty(Service(new UserPolicies { CostCodeEdit = true }).RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Cost));
             Assert.Empty(Service(new UserPolicies { CostCodeAddEditDelete = true }).RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Cost));
             Assert.Empty(editor.RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Labor));
-            Assert.Equal(new[] { labor }, Service(new UserPolicies { LaborCodeEdit = true, CostCodeAddEditDelete = true }).RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Labor));
+            Assert.Equal(new[] { labor }, Service(new UserPolicies { LaborCodeEdit = true }).RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Labor));
             Assert.Equal(new[] { cost, deleted, other }, Service(new UserPolicies { SystemAdminsView = true, CostCodeEdit = true }).RoleRestrictCostCodeLookups(codes, false, CodeTypeEnum.Cost));
         }
 

@@ -371,7 +371,7 @@ namespace MELVATIA.Infrastructure.UserIdentity
 
                 if (!viewOnly)
                 {
-                    if (viewOnly || !ups.UserPolicies.CostCodeAddEditDelete)
+                    if (viewOnly || (codeType == CodeTypeEnum.Cost && !ups.UserPolicies.CostCodeAddEditDelete))
                     {
                         query = query.Where(w => false);
                     }
